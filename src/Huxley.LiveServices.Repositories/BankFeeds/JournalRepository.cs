@@ -3,6 +3,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses;
 using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.Utilities;
+using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.DataAccess.HuxleyAdapters;
 using VALNEVIK.Huxley.Utilities.Collections;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using SD.LLBLGen.Pro.QuerySpec;
@@ -69,6 +70,49 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
             }
         }
 
+
+        public IDictionary<Int32, Int32> GetJournalLinesByBusinessEventIds(IAdapterContext context, Int32 accountId, Tuple<Int32, Boolean>[] businessEventIdAndbankTransactionIsCreditItems)
+        {
+            var latestLineIds = new Dictionary<Int32, Int32>();
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                var maxItems = adapter.ParameterBlockSize;
+                foreach (var split in businessEventIdAndbankTransactionIsCreditItems.Split(maxItems))
+                {
+                    // Money in is a debit (Amount > 0) on the bank account, money out a credit (Amount < 0).
+                    var creditIds = split.Where(i => i.Item2).Select(i => i.Item1).ToArray();
+                    var debitIds = split.Where(i => !i.Item2).Select(i => i.Item1).ToArray();
+                    var side = new PredicateExpression();
+                    if (creditIds.Length > 0)
+                    {
+                        side.AddWithOr(JournalTransactionFields.BusinessEventId == creditIds & JournalLineFields.Amount > 0);
+                    }
+                    if (debitIds.Length > 0)
+                    {
+                        side.AddWithOr(JournalTransactionFields.BusinessEventId == debitIds & JournalLineFields.Amount < 0);
+                    }
+
+                    var filter = new QueryFactory().JournalLine
+                        .From(QueryTarget.InnerJoin(JournalLineEntity.Relations.JournalTransactionEntityUsingJournalTransactionRecordId))
+                        .Where(JournalLineFields.AccountRecordId == accountId)
+                        .AndWhere(JournalTransactionFields.Status == TransactionStatuses.Active)
+                        .AndWhere(side)
+                        .Select(JournalTransactionFields.BusinessEventId, JournalLineFields.RecordId);
+                    foreach (var row in adapter.FetchQuery(filter))
+                    {
+                        var businessEventId = (Int32)row[0];
+                        var lineId = (Int32)row[1];
+                        Int32 latestLineId;
+                        if (!latestLineIds.TryGetValue(businessEventId, out latestLineId) || lineId > latestLineId)
+                        {
+                            latestLineIds[businessEventId] = lineId;
+                        }
+                    }
+                }
+            }
+
+            return latestLineIds;
+        }
         #endregion
     }
 }

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.Utilities;
+using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.DataAccess.HuxleyAdapters;
 
 namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
 {
@@ -106,6 +107,41 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
             var predicateRemovedJob = new RelationPredicateBucket();
             predicateRemovedJob.PredicateExpression.Add(BankFeedRuleAllocationFields.JobId == jobId);
             context.UnitOfWork.AddUpdateEntitiesDirectlyCall(entityRemovedJob, predicateRemovedJob);
+        }
+
+        public int[] HasBankAccount(IAdapterContext context, int[] bankFeedAccountIds)
+        {
+            var bankFeedAccountIdsWithRule = new List<int>();
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                var blockSize = adapter.ParameterBlockSize;
+                foreach (var idBlock in bankFeedAccountIds.Split(blockSize))
+                {
+                    var factory = new QueryFactory();
+                    var ruleAccountIds = factory.BankFeedRuleAccount.Select(BankFeedRuleAccountFields.AccountId);
+                    var query = factory.BankFeedAccount
+                        .Where(BankFeedAccountFields.RecordId == idBlock)
+                        .AndWhere(InPredicateProducers.In(BankFeedAccountFields.AccountId, ruleAccountIds))
+                        .Select(BankFeedAccountFields.RecordId);
+
+                    bankFeedAccountIdsWithRule.AddRange(adapter.FetchQuery(query).Select(row => (int)row[0]));
+                }
+            }
+
+            return bankFeedAccountIdsWithRule.ToArray();
+        }
+
+        public IEnumerable<int> GetBusinessEventWithRuleId(IAdapterContext context, int ruleId)
+        {
+            var query = new QueryFactory().BusinessEvent
+                .Where(BusinessEventFields.BfcreationRuleId == ruleId)
+                .Select(BusinessEventFields.RecordId);
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                return adapter.FetchQuery(query).Select(row => (int)row[0]).ToList();
+            }
         }
 
         public void DeleteRules(IAdapterContext context, int[] ruleIds)

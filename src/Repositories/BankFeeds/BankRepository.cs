@@ -10,6 +10,7 @@ using SD.LLBLGen.Pro.QuerySpec.Adapter;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.RelationClasses;
 using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.Utilities;
+using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.DataAccess.HuxleyAdapters;
 using SD.LLBLGen.Pro.QuerySpec;
 using VALNEVIK.Huxley.Utilities.Collections;
 

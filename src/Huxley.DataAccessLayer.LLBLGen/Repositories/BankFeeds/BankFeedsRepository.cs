@@ -100,6 +100,70 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
             }
         }
 
+        public string[] GetBankFeedTransactionByTranslatorTransactionIds(IAdapterContext context,
+            string[] translatorIds)
+        {
+            var existingTranslatorIds = new List<string>();
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                int blockSize = adapter.ParameterBlockSize;
+                foreach (string[] currentBlock in translatorIds.Split(blockSize))
+                {
+                    DynamicQuery query = new QueryFactory().BankFeedTransaction
+                        .Where(BankFeedTransactionFields.TranslatorTransactionId == currentBlock)
+                        .Select(BankFeedTransactionFields.TranslatorTransactionId);
+
+                    existingTranslatorIds.AddRange(adapter.FetchQuery(query).Select(row => (string)row[0]));
+                }
+            }
+
+            return existingTranslatorIds.Distinct().ToArray();
+        }
+
+        public IEnumerable<IExistingBankFeedTransaction> GetExistingBankFeedTransactions(
+            IAdapterContext context,
+            Tuple<string, DateTime, decimal>[] transactionDetails,
+            int? accountId)
+        {
+            var resultsBankFeedTransactions = new List<IExistingBankFeedTransaction>();
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                // Each tuple takes three parameters.
+                int blockSize = adapter.ParameterBlockSize / 3;
+                foreach (Tuple<string, DateTime, decimal>[] currentBlock in transactionDetails.Split(blockSize))
+                {
+                    var factory = new QueryFactory();
+                    EntityQuery<BankFeedTransactionEntity> query = factory.BankFeedTransaction
+                        .Include(BankFeedTransactionFields.Description,
+                            BankFeedTransactionFields.Date,
+                            BankFeedTransactionFields.Amount)
+                        .Where(InPredicateProducers.In(
+                            new IEntityField2[]
+                            {
+                                BankFeedTransactionFields.Description.As("Item1"),
+                                BankFeedTransactionFields.Date.As("Item2"),
+                                BankFeedTransactionFields.Amount.As("Item3")
+                            },
+                            currentBlock));
+
+                    if (accountId.HasValue)
+                    {
+                        query = query
+                            .From(factory.BankFeedTransaction
+                                .InnerJoin(BankFeedTransactionEntity.Relations.BankFeedEventEntityUsingBankFeedEventId)
+                                .InnerJoin(BankFeedEventEntity.Relations.BankFeedAccountEntityUsingBankFeedAccountId))
+                            .AndWhere(BankFeedAccountFields.AccountId == accountId.Value);
+                    }
+
+                    resultsBankFeedTransactions.AddRange(adapter.FetchQueryEntity<BankFeedTransactionEntity>(query));
+                }
+            }
+
+            return resultsBankFeedTransactions;
+        }
+
         public IEnumerable<ISAPIBankFeedTransaction> GetBankFeedTransactions(IAdapterContext context,
             int[] bankFeedTransactionIds)
         {
@@ -197,6 +261,33 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 BankFeedTransactionFields.RecordId == bankFeedTransactionId);
 
             context.UnitOfWork.AddUpdateEntitiesDirectlyCall(entity, bucket);
+        }
+
+        public int[] HasBankTransaction(IAdapterContext context, int[] bankFeedAccountIds,
+            FeedTransactionStatus? feedTransactionStatus)
+        {
+            var bankFeedAccountIdsWithTransaction = new List<int>();
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                int blockSize = adapter.ParameterBlockSize;
+                foreach (int[] currentBlock in bankFeedAccountIds.Split(blockSize))
+                {
+                    EntityQuery<BankFeedEventEntity> query = new QueryFactory().BankFeedEvent
+                        .From(QueryTarget.InnerJoin(BankFeedEventEntity.Relations.BankFeedTransactionEntityUsingBankFeedEventId))
+                        .Where(BankFeedEventFields.BankFeedAccountId == currentBlock);
+
+                    if (feedTransactionStatus.HasValue)
+                    {
+                        query = query.AndWhere(BankFeedTransactionFields.Status == (int)feedTransactionStatus.Value);
+                    }
+
+                    bankFeedAccountIdsWithTransaction.AddRange(
+                        adapter.FetchQuery(query.Select(BankFeedEventFields.BankFeedAccountId)).Select(row => (int)row[0]));
+                }
+            }
+
+            return bankFeedAccountIdsWithTransaction.Distinct().ToArray();
         }
 
         public IEnumerable<IBankFeedJournalLine> GetBankFeedJournalLines(IAdapterContext context,
@@ -442,6 +533,18 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                            BankFeedEventFields.Type == BankFeedEventType.Import);
 
                 return adapter.FetchQueryEntity<BankFeedImportInformationEntity>(query);
+            }
+        }
+
+        public IEnumerable<IBankFeedTransactionLine> GetBankFeedImportTransactionsByBankFeedEventId(
+            IAdapterContext context, int bankFeedEventId)
+        {
+            IEntityQuery<BankFeedTransactionEntity> query = new QueryFactory().BankFeedTransaction
+                .Where(BankFeedTransactionFields.BankFeedEventId == bankFeedEventId);
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                return adapter.FetchQueryEntity<BankFeedTransactionEntity>(query);
             }
         }
 

@@ -9,7 +9,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses;
 using VALNEVIK.Huxley.Utilities.Collections;
-using VALNEVIK.Huxley.Utilities.Core;
+using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.DataAccess.HuxleyAdapters;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using SD.LLBLGen.Pro.QuerySpec;
 using SD.LLBLGen.Pro.QuerySpec.Adapter;
@@ -147,6 +147,23 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
         {
             context.UnitOfWork.AddDeleteEntitiesDirectlyCall(typeof(BankFeedEventEntity), new RelationPredicateBucket(BankFeedEventFields.BankFeedAccountId.In(bankFeedAccountIds)));   
             context.UnitOfWork.AddDeleteEntitiesDirectlyCall(typeof(BankFeedAccountEntity), new RelationPredicateBucket(BankFeedAccountFields.RecordId.In(bankFeedAccountIds)));
+        }
+
+        /// <inheritdoc /> 
+        public Tuple<DateTime?, decimal?> GetLatestClosingBalance(IAdapterContext context, int accountId)
+        {
+            var query = new QueryFactory().BankFeedAccount
+                .Where(BankFeedAccountFields.AccountId == accountId)
+                .AndWhere(BankFeedAccountFields.ClosingBalanceDate.IsNotNull())
+                .OrderBy(BankFeedAccountFields.ClosingBalanceDate.Descending());
+
+            using (var adapter = new HuxleyAdapter(context.DbConnection))
+            {
+                var latest = adapter.FetchFirst(query);
+                return latest == null
+                    ? Tuple.Create<DateTime?, decimal?>(null, null)
+                    : Tuple.Create(latest.ClosingBalanceDate, latest.ClosingBalance);
+            }
         }
 
         /// <inheritdoc /> 

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace VALNEVIK.Huxley.API.BankFeeds
+{
+    public interface IInvoiceNumbersFromPayment
+    {
+        int PaymentEventId { get; }
+
+        IList<string> InvoiceNumbers { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace VALNEVIK.Huxley.API.BankFeeds
+{
+    public interface IMatchBankFeedTransactionsWithTransferEvents
+    {
+        int BankFeedTransactionId { get; }
+
+        int BusinessEventId { get; }
+
+        int JournalLineId { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VALNEVIK.Huxley.API.BankFeeds
+{
+    public interface IMatchBankTransactionWithAllocatableBusinessEvent
+    {
+        int BankFeedTransactionId { get; }
+
+        int BusinessEventId { get; }
+    }
+}

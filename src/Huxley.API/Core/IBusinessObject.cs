@@ -1,0 +1,7 @@
+namespace VALNEVIK.Huxley.API.Core
+{
+    public interface IBusinessObject
+    {
+        int Id { get; }
+    }
+}

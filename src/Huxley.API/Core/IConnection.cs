@@ -1,0 +1,7 @@
+namespace VALNEVIK.Huxley.API.Core
+{
+    public interface IConnection
+    {
+        string ConnectionString { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VALNEVIK.Huxley.API
+{
+    public enum ExceptionCodes
+    {
+        RepositoryItemNotDefined
+    }
+}

@@ -1,0 +1,8 @@
+using VALNEVIK.Huxley.API.Core;
+
+namespace VALNEVIK.Huxley.Domain.LLBLGen.API
+{
+    public interface ISAPIJournalLine : IBusinessObject
+    {
+    }
+}

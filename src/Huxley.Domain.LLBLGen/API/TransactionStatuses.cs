@@ -1,0 +1,8 @@
+namespace VALNEVIK.Huxley.Domain.LLBLGen.API
+{
+    public enum TransactionStatuses
+    {
+        Active,
+        Reversed
+    }
+}

@@ -1,0 +1,16 @@
+using VALNEVIK.Huxley.API.Core;
+using SD.LLBLGen.Pro.ORMSupportClasses;
+
+namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
+{
+    public class CardEntity : EntityBase2, IBusinessObject
+    {
+        public CardEntity() : base("Name")
+        {
+        }
+
+        public int Id { get { return RecordId; } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public string Name { get { return GetValue<string>("Name"); } set { SetValue("Name", value); } }
+    }
+}
