@@ -2,7 +2,6 @@
 // of work, on an in-memory connection (stubs/LLBLGen stands in for LLBLGen Pro and SQL Server).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using VALNEVIK.Huxley.API.BankFeeds;
 using VALNEVIK.Huxley.API.Core;
 using VALNEVIK.Huxley.API.Services.BankFeeds;

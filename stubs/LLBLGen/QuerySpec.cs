@@ -132,11 +132,6 @@ namespace SD.LLBLGen.Pro.QuerySpec
             return new JoinOperand().InnerJoin(relation);
         }
 
-        public JoinOperand LeftJoin(EntityRelation relation)
-        {
-            return new JoinOperand().LeftJoin(relation);
-        }
-
         public EntityQuery<T> WithPath(params IPrefetchPathElement2[] pathElements)
         {
             paths.AddRange(pathElements.Cast<PrefetchPathElement2>());
@@ -202,11 +197,6 @@ namespace SD.LLBLGen.Pro.QuerySpec
         {
             AddFilter(predicate);
             return this;
-        }
-
-        public DynamicQuery AndWhere(IPredicate predicate)
-        {
-            return Where(predicate);
         }
 
         // Rows of the projected values: fields and expressions give their value, predicates their truth.

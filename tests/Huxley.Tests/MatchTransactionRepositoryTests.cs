@@ -149,7 +149,7 @@ namespace VALNEVIK.Huxley.Tests
             var text = BankFeedRuleCriteriaField.TextField;
             var income = Rule("R1", BankFeedRuleType.IncomeType, true, false, Acc, 99,
                 (text, BankFeedRuleCriteriaMatch.Contains, "BEAN"), (text, BankFeedRuleCriteriaMatch.BeginsWith, "CAFE, BAR"), (text, BankFeedRuleCriteriaMatch.EndsWith, "LTD"));
-            var expense = Rule("R2", BankFeedRuleType.ExpenseType, true, true, null, null, (BankFeedRuleCriteriaField.Amount, BankFeedRuleCriteriaMatch.Contains, "42.50"));
+            var expense = Rule("R2", BankFeedRuleType.ExpenseType, true, true, null, null, (BankFeedRuleCriteriaField.Amount, BankFeedRuleCriteriaMatch.Contains, "42.50, 10"));
             var inactive = Rule("R3", BankFeedRuleType.IncomeType, false, true, null, null, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
             var elsewhere = Rule("R4", BankFeedRuleType.IncomeType, true, false, Other, null, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
             Rule("R5", BankFeedRuleType.IncomeType, true, true, null, Acc, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
@@ -165,7 +165,7 @@ namespace VALNEVIK.Huxley.Tests
             var storedIncome = repo.GetAllMatchRules(context, new[] { income.Id }).Single();
 
             Assert.Equal(new[] { t[0].Id, t[1].Id }, repo.GetProposedTransactionsBasedOnRules(context, Acc, storedIncome));
-            Assert.Equal(new[] { t[6].Id }, repo.GetProposedTransactionsBasedOnRules(context, Acc, expense));
+            Assert.Equal(new[] { t[5].Id, t[6].Id }, repo.GetProposedTransactionsBasedOnRules(context, Acc, expense));
         }
 
         [Fact]

@@ -15,7 +15,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
         public static EntityField2 BankId { get { return new EntityField2("BankId", "BankFeedAccount"); } }
         public static EntityField2 AccountId { get { return new EntityField2("AccountId", "BankFeedAccount"); } }
         public static EntityField2 TranslatorAccountId { get { return new EntityField2("TranslatorAccountId", "BankFeedAccount"); } }
-        public static EntityField2 ClosingBalance { get { return new EntityField2("ClosingBalance", "BankFeedAccount"); } }
         public static EntityField2 ClosingBalanceDate { get { return new EntityField2("ClosingBalanceDate", "BankFeedAccount"); } }
     }
 
@@ -36,12 +35,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
         public static EntityField2 Description { get { return new EntityField2("Description", "BankFeedTransaction"); } }
         public static EntityField2 TextField { get { return new EntityField2("TextField", "BankFeedTransaction"); } }
         public static EntityField2 Status { get { return new EntityField2("Status", "BankFeedTransaction"); } }
-        public static EntityField2 Note { get { return new EntityField2("Note", "BankFeedTransaction"); } }
     }
 
     public static class BankFeedImportInformationFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedImportInformation"); } }
         public static EntityField2 BankFeedEventId { get { return new EntityField2("BankFeedEventId", "BankFeedImportInformation"); } }
         public static EntityField2 UserId { get { return new EntityField2("UserId", "BankFeedImportInformation"); } }
     }
@@ -51,7 +48,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
         public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedJournalLine"); } }
         public static EntityField2 BankFeedTransactionId { get { return new EntityField2("BankFeedTransactionId", "BankFeedJournalLine"); } }
         public static EntityField2 JournalLineId { get { return new EntityField2("JournalLineId", "BankFeedJournalLine"); } }
-        public static EntityField2 MatchingType { get { return new EntityField2("MatchingType", "BankFeedJournalLine"); } }
     }
 
     public static class BankFeedRuleFields
@@ -67,7 +63,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
 
     public static class BankFeedRuleAccountFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedRuleAccount"); } }
         public static EntityField2 BankFeedRuleId { get { return new EntityField2("BankFeedRuleId", "BankFeedRuleAccount"); } }
         public static EntityField2 AccountId { get { return new EntityField2("AccountId", "BankFeedRuleAccount"); } }
     }
@@ -83,27 +78,19 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
 
     public static class BankFeedRuleConditionFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedRuleCondition"); } }
         public static EntityField2 BankFeedRuleId { get { return new EntityField2("BankFeedRuleId", "BankFeedRuleCondition"); } }
-        public static EntityField2 CriteriaField { get { return new EntityField2("CriteriaField", "BankFeedRuleCondition"); } }
-        public static EntityField2 CriteriaMatch { get { return new EntityField2("CriteriaMatch", "BankFeedRuleCondition"); } }
         public static EntityField2 CriteriaValue { get { return new EntityField2("CriteriaValue", "BankFeedRuleCondition"); } }
     }
 
     public static class BankFeedRecordSuggestionDismissalFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedRecordSuggestionDismissal"); } }
         public static EntityField2 BankFeedTransactionId { get { return new EntityField2("BankFeedTransactionId", "BankFeedRecordSuggestionDismissal"); } }
-        public static EntityField2 BusinessEventId { get { return new EntityField2("BusinessEventId", "BankFeedRecordSuggestionDismissal"); } }
-        public static EntityField2 DismissedAtUtc { get { return new EntityField2("DismissedAtUtc", "BankFeedRecordSuggestionDismissal"); } }
     }
 
     public static class BankFeedCategorySuggestionDismissalFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BankFeedCategorySuggestionDismissal"); } }
         public static EntityField2 BankFeedTransactionId { get { return new EntityField2("BankFeedTransactionId", "BankFeedCategorySuggestionDismissal"); } }
         public static EntityField2 AccountId { get { return new EntityField2("AccountId", "BankFeedCategorySuggestionDismissal"); } }
-        public static EntityField2 DismissedAtUtc { get { return new EntityField2("DismissedAtUtc", "BankFeedCategorySuggestionDismissal"); } }
     }
 
     public static class JournalLineFields
@@ -114,7 +101,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
         public static EntityField2 Amount { get { return new EntityField2("Amount", "JournalLine"); } }
         public static EntityField2 Description { get { return new EntityField2("Description", "JournalLine"); } }
         public static EntityField2 ReconciledDate { get { return new EntityField2("ReconciledDate", "JournalLine"); } }
-        public static EntityField2 Cleared { get { return new EntityField2("Cleared", "JournalLine"); } }
     }
 
     public static class JournalTransactionFields
@@ -135,37 +121,22 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.HelperClasses
         public static EntityField2 Type { get { return new EntityField2("Type", "BusinessEvent"); } }
         public static EntityField2 CardId { get { return new EntityField2("CardId", "BusinessEvent"); } }
         public static EntityField2 AccountId { get { return new EntityField2("AccountId", "BusinessEvent"); } }
-        public static EntityField2 Description { get { return new EntityField2("Description", "BusinessEvent"); } }
-        public static EntityField2 Memo { get { return new EntityField2("Memo", "BusinessEvent"); } }
-        public static EntityField2 DateOccurred { get { return new EntityField2("DateOccurred", "BusinessEvent"); } }
-        public static EntityField2 Amount { get { return new EntityField2("Amount", "BusinessEvent"); } }
         public static EntityField2 BalanceDue { get { return new EntityField2("BalanceDue", "BusinessEvent"); } }
         public static EntityField2 BfcreationRuleId { get { return new EntityField2("BfcreationRuleId", "BusinessEvent"); } }
     }
 
     public static class BusinessEventLineFields
     {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "BusinessEventLine"); } }
         public static EntityField2 Parent { get { return new EntityField2("Parent", "BusinessEventLine"); } }
-        public static EntityField2 BusinessEventId { get { return new EntityField2("BusinessEventId", "BusinessEventLine"); } }
-        public static EntityField2 Amount { get { return new EntityField2("Amount", "BusinessEventLine"); } }
     }
 
     public static class AccountFields
     {
         public static EntityField2 RecordId { get { return new EntityField2("RecordId", "Account"); } }
-        public static EntityField2 Name { get { return new EntityField2("Name", "Account"); } }
     }
 
     public static class UserFields
     {
         public static EntityField2 RecordId { get { return new EntityField2("RecordId", "User"); } }
-        public static EntityField2 Name { get { return new EntityField2("Name", "User"); } }
-    }
-
-    public static class CardFields
-    {
-        public static EntityField2 RecordId { get { return new EntityField2("RecordId", "Card"); } }
-        public static EntityField2 Name { get { return new EntityField2("Name", "Card"); } }
     }
 }

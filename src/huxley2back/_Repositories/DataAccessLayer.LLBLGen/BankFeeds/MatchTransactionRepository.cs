@@ -213,7 +213,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 foreach (var amountString in words)
                 {
                     amountFieldPredicate = amountFieldPredicate.Or(BankFeedTransactionFields.Amount.Equal(amountString));
-                    amountDisplayPredicate = amountField.Contains(amountString);
+                    amountDisplayPredicate = amountDisplayPredicate.Or(amountField.Contains(amountString));
                 }
             }
 
