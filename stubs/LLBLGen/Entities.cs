@@ -16,7 +16,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
     public abstract class EntityBase2 : IEntity2
     {
-        private readonly Dictionary<string, object> related = new Dictionary<string, object>();
+        private readonly Dictionary<string, KeyValuePair<EntityRelation, object>> related = new Dictionary<string, KeyValuePair<EntityRelation, object>>();
 
         protected EntityBase2(params string[] fieldNames)
         {
@@ -28,11 +28,9 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
         public bool IsNew { get; internal set; }
 
-        internal Dictionary<string, EntityRelation> Relations { get; } = new Dictionary<string, EntityRelation>();
-
         internal IEnumerable<KeyValuePair<EntityRelation, object>> Related
         {
-            get { return related.Select(r => new KeyValuePair<EntityRelation, object>(Relations[r.Key], r.Value)).ToList(); }
+            get { return related.Values.ToList(); }
         }
 
         internal static string NameOf(Type type)
@@ -54,7 +52,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
         protected T GetRelatedEntity<T>(EntityRelation relation) where T : EntityBase2
         {
             related.TryGetValue(relation.MappedFieldName, out var value);
-            return (T)value;
+            return (T)value.Value;
         }
 
         protected void SetRelatedEntity(EntityRelation relation, EntityBase2 value)
@@ -69,18 +67,16 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
         internal void SetRelated(EntityRelation relation, object value)
         {
-            Relations[relation.MappedFieldName] = relation;
-            related[relation.MappedFieldName] = value;
+            related[relation.MappedFieldName] = new KeyValuePair<EntityRelation, object>(relation, value);
         }
 
         internal IEntityCollectionCore GetCollection(EntityRelation relation, Type entityType)
         {
-            if (!related.TryGetValue(relation.MappedFieldName, out var value))
+            if (!related.ContainsKey(relation.MappedFieldName))
             {
-                value = Activator.CreateInstance(typeof(EntityCollection<>).MakeGenericType(entityType));
-                SetRelated(relation, value);
+                SetRelated(relation, Activator.CreateInstance(typeof(EntityCollection<>).MakeGenericType(entityType)));
             }
-            return (IEntityCollectionCore)value;
+            return (IEntityCollectionCore)related[relation.MappedFieldName].Value;
         }
 
         internal void Load(Dictionary<string, object> row)

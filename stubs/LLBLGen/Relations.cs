@@ -133,9 +133,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
             var targetKey = single ? Relation.PkField : Relation.FkField;
             var targetName = EntityBase2.NameOf(TargetType);
             var keys = parents.Select(p => p.Fields[parentKey.Name].CurrentValue).Where(k => k != null).ToList();
-            var rows = store.Table(targetName)
-                .Select(r => new QueryRow(store, new Dictionary<string, Dictionary<string, object>> { { targetName, r } }))
-                .Where(r => keys.Any(k => ValueConvert.Compare(r.Get(targetKey), k) == 0) && Predicate.Holds(filter, r));
+            var rows = store.Rows(targetName, filter).Where(r => keys.Any(k => ValueConvert.Compare(r.Get(targetKey), k) == 0));
             var fetched = SortClause.Apply(rows, sorts, r => r).Select(r =>
             {
                 var entity = (EntityBase2)Activator.CreateInstance(TargetType);

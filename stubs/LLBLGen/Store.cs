@@ -31,9 +31,12 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
             return table;
         }
 
-        public IEnumerable<QueryRow> Rows(string entityName)
+        // The rows of one entity's table that pass the filter.
+        public List<QueryRow> Rows(string entityName, IPredicate filter = null)
         {
-            return Table(entityName).ToList().Select(r => new QueryRow(this, new Dictionary<string, Dictionary<string, object>> { { entityName, r } }));
+            return Table(entityName).ToList()
+                .Select(r => new QueryRow(this, new Dictionary<string, Dictionary<string, object>> { { entityName, r } }))
+                .Where(r => Predicate.Holds(filter, r)).ToList();
         }
 
         public Dictionary<string, object> Find(EntityBase2 entity)
@@ -95,7 +98,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
             var name = EntityBase2.NameOf(collection.EntityType);
             lock (Store.Sync)
             {
-                foreach (var row in Store.Rows(name).Where(r => Predicate.Holds(filterBucket.PredicateExpression, r)).ToList())
+                foreach (var row in Store.Rows(name, filterBucket.PredicateExpression))
                 {
                     var entity = (EntityBase2)Activator.CreateInstance(collection.EntityType);
                     entity.Load(row.Entities[name]);
@@ -193,7 +196,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
         private static List<Dictionary<string, object>> Matching(InMemoryStore store, string name, IRelationPredicateBucket filter)
         {
-            return store.Rows(name).Where(r => Predicate.Holds(filter.PredicateExpression, r)).Select(r => r.Entities[name]).ToList();
+            return store.Rows(name, filter.PredicateExpression).Select(r => r.Entities[name]).ToList();
         }
 
         // A recursive save saves new many-to-one parents first and sets the FK, then the child collections.
