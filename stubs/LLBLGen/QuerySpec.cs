@@ -77,7 +77,8 @@ namespace SD.LLBLGen.Pro.QuerySpec
                 var key = row.Get(known);
                 var matches = store.Table(added.ContainingObjectName)
                     .Where(r => ValueConvert.Compare(r[added.Name], key) == 0).ToList();
-                if (matches.Count == 0 && left)
+                // A left join keeps the rows of the relation's start entity (FK side of many-to-one, PK side of one-to-many).
+                if (matches.Count == 0 && left && pkSidePresent == (relation.TypeOfRelation == RelationType.OneToMany))
                 {
                     matches.Add(null);
                 }

@@ -52,6 +52,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.RelationClasses
     public class JournalLineRelations
     {
         public EntityRelation JournalTransactionEntityUsingJournalTransactionRecordId { get { return new EntityRelation(RelationType.ManyToOne, "JournalTransaction", JournalTransactionFields.RecordId, JournalLineFields.JournalTransactionRecordId); } }
+        public EntityRelation BankFeedJournalLineEntityUsingJournalLineId { get { return new EntityRelation(RelationType.OneToMany, "BankFeedJournalLines", JournalLineFields.RecordId, BankFeedJournalLineFields.JournalLineId); } }
     }
 
     public class JournalTransactionRelations

@@ -214,7 +214,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 .From(factory.JournalLine
                     .InnerJoin(JournalLineEntity.Relations.JournalTransactionEntityUsingJournalTransactionRecordId)
                     .InnerJoin(JournalTransactionEntity.Relations.BusinessEventEntityUsingBusinessEventId)
-                    .LeftJoin(BankFeedJournalLineEntity.Relations.JournalLineEntityUsingJournalLineId))
+                    .LeftJoin(JournalLineEntity.Relations.BankFeedJournalLineEntityUsingJournalLineId))
                 .Where(JournalLineFields.AccountRecordId == accountId)
                 .AndWhere(JournalTransactionFields.Status == TransactionStatuses.Active)
                 .AndWhere(BankFeedJournalLineFields.RecordId.IsNull());
