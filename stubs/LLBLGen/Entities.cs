@@ -9,9 +9,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 {
     public interface IEntity2
     {
-        EntityFields2 Fields { get; }
-
-        bool IsNew { get; }
     }
 
     public abstract class EntityBase2 : IEntity2
@@ -121,7 +118,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
     public interface IEntityCollection2 : IEnumerable
     {
-        int Count { get; }
     }
 
     internal interface IEntityCollectionCore : IEntityCollection2

@@ -42,10 +42,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
         string Alias { get; }
 
-        object CurrentValue { get; }
-
-        IEntityField2 As(string alias);
-
         void ForcedCurrentValueWrite(object value, object dbValue);
     }
 
@@ -147,21 +143,18 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
     public enum ExOp
     {
-        Add,
-        Sub
+        Add
     }
 
-    // A computed value over a row: left op right, where each side is a field, an expression or a constant.
+    // A computed value over a row: left added to right as text, where each side is a field, an expression or a constant.
     public class Expression : IValueSource
     {
         private readonly object left;
-        private readonly ExOp op;
         private readonly object right;
 
         public Expression(object left, ExOp op, object right)
         {
             this.left = left;
-            this.op = op;
             this.right = right;
         }
 
@@ -173,11 +166,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
             {
                 return null;
             }
-            if (a is string || b is string)
-            {
-                return Convert.ToString(a, CultureInfo.InvariantCulture) + Convert.ToString(b, CultureInfo.InvariantCulture);
-            }
-            return op == ExOp.Add ? Convert.ToDecimal(a) + Convert.ToDecimal(b) : Convert.ToDecimal(a) - Convert.ToDecimal(b);
+            return Convert.ToString(a, CultureInfo.InvariantCulture) + Convert.ToString(b, CultureInfo.InvariantCulture);
         }
 
         internal static object ValueOf(object operand, QueryRow row)
@@ -242,11 +231,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
         public static Predicate operator &(Predicate left, IPredicate right)
         {
             return Combine(left, false, right);
-        }
-
-        public static Predicate operator |(Predicate left, IPredicate right)
-        {
-            return Combine(left, true, right);
         }
     }
 

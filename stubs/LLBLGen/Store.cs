@@ -80,7 +80,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
     public interface IDataAccessAdapter : IDisposable
     {
-        void FetchEntityCollection(IEntityCollection2 collectionToFill, IRelationPredicateBucket filterBucket);
     }
 
     public abstract class DataAccessAdapterBase : IDataAccessAdapter
@@ -116,8 +115,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
     {
         void AddForSave(IEntity2 entityToSave, bool refetch = false, bool recurse = true);
 
-        void AddForDelete(IEntity2 entityToDelete);
-
         void AddForDelete(IEntityCollection2 entitiesToDelete);
 
         void AddUpdateEntitiesDirectlyCall(IEntity2 entityWithNewValues, IRelationPredicateBucket filterBucket);
@@ -137,11 +134,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
         public void AddForSave(IEntity2 entityToSave, bool refetch = false, bool recurse = true)
         {
             saves.Add(Tuple.Create((EntityBase2)entityToSave, recurse));
-        }
-
-        public void AddForDelete(IEntity2 entityToDelete)
-        {
-            deletes.Add((EntityBase2)entityToDelete);
         }
 
         public void AddForDelete(IEntityCollection2 entitiesToDelete)

@@ -10,7 +10,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public string Code { get { return GetValue<string>("Code"); } set { SetValue("Code", value); } }
         public string Name { get { return GetValue<string>("Name"); } set { SetValue("Name", value); } }
     }

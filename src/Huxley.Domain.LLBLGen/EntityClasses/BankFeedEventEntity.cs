@@ -13,10 +13,9 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         public static BankFeedEventRelations Relations { get { return new BankFeedEventRelations(); } }
         public static IPrefetchPathElement2 PrefetchPathBankFeedAccount { get { return new PrefetchPathElement2(Relations.BankFeedAccountEntityUsingBankFeedAccountId, typeof(BankFeedAccountEntity)); } }
-        public static IPrefetchPathElement2 PrefetchPathBankFeedTransactions { get { return new PrefetchPathElement2(Relations.BankFeedTransactionEntityUsingBankFeedEventId, typeof(BankFeedTransactionEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedAccountId { get { return GetValue<int>("BankFeedAccountId"); } set { SetValue("BankFeedAccountId", value); } }
         public BankFeedEventType Type { get { return GetValue<BankFeedEventType>("Type"); } set { SetValue("Type", value); } }
 

@@ -16,7 +16,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathUser { get { return new PrefetchPathElement2(Relations.UserEntityUsingUserId, typeof(UserEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedEventId { get { return GetValue<int>("BankFeedEventId"); } set { SetValue("BankFeedEventId", value); } }
         public int UserId { get { return GetValue<int>("UserId"); } set { SetValue("UserId", value); } }
 

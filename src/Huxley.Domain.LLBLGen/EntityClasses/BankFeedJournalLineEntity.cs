@@ -12,16 +12,14 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         }
 
         public static BankFeedJournalLineRelations Relations { get { return new BankFeedJournalLineRelations(); } }
-        public static IPrefetchPathElement2 PrefetchPathBankFeedTransaction { get { return new PrefetchPathElement2(Relations.BankFeedTransactionEntityUsingBankFeedTransactionId, typeof(BankFeedTransactionEntity)); } }
         public static IPrefetchPathElement2 PrefetchPathJournalLine { get { return new PrefetchPathElement2(Relations.JournalLineEntityUsingJournalLineId, typeof(JournalLineEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedTransactionId { get { return GetValue<int>("BankFeedTransactionId"); } set { SetValue("BankFeedTransactionId", value); } }
         public int JournalLineId { get { return GetValue<int>("JournalLineId"); } set { SetValue("JournalLineId", value); } }
         public int MatchingType { get { return GetValue<int>("MatchingType"); } set { SetValue("MatchingType", value); } }
 
-        public BankFeedTransactionEntity BankFeedTransaction { get { return GetRelatedEntity<BankFeedTransactionEntity>(Relations.BankFeedTransactionEntityUsingBankFeedTransactionId); } set { SetRelatedEntity(Relations.BankFeedTransactionEntityUsingBankFeedTransactionId, value); } }
         public JournalLineEntity JournalLine { get { return GetRelatedEntity<JournalLineEntity>(Relations.JournalLineEntityUsingJournalLineId); } set { SetRelatedEntity(Relations.JournalLineEntityUsingJournalLineId, value); } }
     }
 }

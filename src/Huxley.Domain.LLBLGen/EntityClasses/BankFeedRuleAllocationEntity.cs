@@ -14,7 +14,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathAccount { get { return new PrefetchPathElement2(Relations.AccountEntityUsingAccountId, typeof(AccountEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedRuleId { get { return GetValue<int>("BankFeedRuleId"); } set { SetValue("BankFeedRuleId", value); } }
         public int LineNumber { get { return GetValue<int>("LineNumber"); } set { SetValue("LineNumber", value); } }
         public int? AccountId { get { return GetValue<int?>("AccountId"); } set { SetValue("AccountId", value); } }

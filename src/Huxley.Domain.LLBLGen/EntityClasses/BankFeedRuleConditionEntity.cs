@@ -11,7 +11,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedRuleId { get { return GetValue<int>("BankFeedRuleId"); } set { SetValue("BankFeedRuleId", value); } }
         public BankFeedRuleCriteriaField CriteriaField { get { return GetValue<BankFeedRuleCriteriaField>("CriteriaField"); } set { SetValue("CriteriaField", value); } }
         public BankFeedRuleCriteriaMatch CriteriaMatch { get { return GetValue<BankFeedRuleCriteriaMatch>("CriteriaMatch"); } set { SetValue("CriteriaMatch", value); } }

@@ -17,7 +17,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathBankFeedRuleConditions { get { return new PrefetchPathElement2(Relations.BankFeedRuleConditionEntityUsingBankFeedRuleId, typeof(BankFeedRuleConditionEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public string Name { get { return GetValue<string>("Name"); } set { SetValue("Name", value); } }
         public BankFeedRuleType RuleType { get { return GetValue<BankFeedRuleType>("RuleType"); } set { SetValue("RuleType", value); } }
         public bool IsActive { get { return GetValue<bool>("IsActive"); } set { SetValue("IsActive", value); } }

@@ -16,7 +16,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathBankFeedEvent { get { return new PrefetchPathElement2(Relations.BankFeedEventEntityUsingBankFeedEventId, typeof(BankFeedEventEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int BankFeedEventId { get { return GetValue<int>("BankFeedEventId"); } set { SetValue("BankFeedEventId", value); } }
         public string TranslatorTransactionId { get { return GetValue<string>("TranslatorTransactionId"); } set { SetValue("TranslatorTransactionId", value); } }
         public DateTime Date { get { return GetValue<DateTime>("Date"); } set { SetValue("Date", value); } }

@@ -16,7 +16,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathBusinessEventLinesUsingParent { get { return new PrefetchPathElement2(Relations.BusinessEventLineEntityUsingParent, typeof(BusinessEventLineEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public string Type { get { return GetValue<string>("Type"); } set { SetValue("Type", value); } }
         public int? CardId { get { return GetValue<int?>("CardId"); } set { SetValue("CardId", value); } }
         public int? AccountId { get { return GetValue<int?>("AccountId"); } set { SetValue("AccountId", value); } }

@@ -10,7 +10,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int Parent { get { return GetValue<int>("Parent"); } set { SetValue("Parent", value); } }
         public int? BusinessEventId { get { return GetValue<int?>("BusinessEventId"); } set { SetValue("BusinessEventId", value); } }
         public decimal Amount { get { return GetValue<decimal>("Amount"); } set { SetValue("Amount", value); } }

@@ -15,7 +15,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathJournalTransaction { get { return new PrefetchPathElement2(Relations.JournalTransactionEntityUsingJournalTransactionRecordId, typeof(JournalTransactionEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int JournalTransactionRecordId { get { return GetValue<int>("JournalTransactionRecordId"); } set { SetValue("JournalTransactionRecordId", value); } }
         public int AccountRecordId { get { return GetValue<int>("AccountRecordId"); } set { SetValue("AccountRecordId", value); } }
         public decimal Amount { get { return GetValue<decimal>("Amount"); } set { SetValue("Amount", value); } }

@@ -16,7 +16,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static IPrefetchPathElement2 PrefetchPathBusinessEvent { get { return new PrefetchPathElement2(Relations.BusinessEventEntityUsingBusinessEventId, typeof(BusinessEventEntity)); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public int? BusinessEventId { get { return GetValue<int?>("BusinessEventId"); } set { SetValue("BusinessEventId", value); } }
         public TransactionStatuses Status { get { return GetValue<TransactionStatuses>("Status"); } set { SetValue("Status", value); } }
         public int JournalType { get { return GetValue<int>("JournalType"); } set { SetValue("JournalType", value); } }

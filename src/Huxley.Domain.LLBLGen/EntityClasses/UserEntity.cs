@@ -13,7 +13,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public static UserRelations Relations { get { return new UserRelations(); } }
 
         public int Id { get { return RecordId; } }
-        public int RecordId { get { return GetValue<int>("RecordId"); } set { SetValue("RecordId", value); } }
+        public int RecordId { get { return GetValue<int>("RecordId"); } }
         public string Name { get { return GetValue<string>("Name"); } set { SetValue("Name", value); } }
     }
 }

@@ -15,14 +15,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses
         public EntityQuery<BankFeedRuleAccountEntity> BankFeedRuleAccount { get { return new EntityQuery<BankFeedRuleAccountEntity>(); } }
         public EntityQuery<BankFeedRuleAllocationEntity> BankFeedRuleAllocation { get { return new EntityQuery<BankFeedRuleAllocationEntity>(); } }
         public EntityQuery<BankFeedRuleConditionEntity> BankFeedRuleCondition { get { return new EntityQuery<BankFeedRuleConditionEntity>(); } }
-        public EntityQuery<BankFeedRecordSuggestionDismissalEntity> BankFeedRecordSuggestionDismissal { get { return new EntityQuery<BankFeedRecordSuggestionDismissalEntity>(); } }
-        public EntityQuery<BankFeedCategorySuggestionDismissalEntity> BankFeedCategorySuggestionDismissal { get { return new EntityQuery<BankFeedCategorySuggestionDismissalEntity>(); } }
         public EntityQuery<JournalLineEntity> JournalLine { get { return new EntityQuery<JournalLineEntity>(); } }
-        public EntityQuery<JournalTransactionEntity> JournalTransaction { get { return new EntityQuery<JournalTransactionEntity>(); } }
         public EntityQuery<BusinessEventEntity> BusinessEvent { get { return new EntityQuery<BusinessEventEntity>(); } }
-        public EntityQuery<BusinessEventLineEntity> BusinessEventLine { get { return new EntityQuery<BusinessEventLineEntity>(); } }
-        public EntityQuery<AccountEntity> Account { get { return new EntityQuery<AccountEntity>(); } }
-        public EntityQuery<UserEntity> User { get { return new EntityQuery<UserEntity>(); } }
         public EntityQuery<CardEntity> Card { get { return new EntityQuery<CardEntity>(); } }
 
         public DynamicQuery Create()

@@ -5,11 +5,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.TypedViewClasses
     // One candidate pair the matching rules test: an unmatched bank feed transaction beside an unmatched journal line.
     public class MatchTransactionRow
     {
-        public int BankFeedTransactionId { get; set; }
-
         public DateTime Date { get; set; }
-
-        public decimal Amount { get; set; }
 
         public string BankTransactionDescription { get; set; }
 

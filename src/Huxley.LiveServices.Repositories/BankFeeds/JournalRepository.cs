@@ -70,7 +70,6 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
             }
         }
 
-
         public IDictionary<Int32, Int32> GetJournalLinesByBusinessEventIds(IAdapterContext context, Int32 accountId, Tuple<Int32, Boolean>[] businessEventIdAndbankTransactionIsCreditItems)
         {
             var latestLineIds = new Dictionary<Int32, Int32>();

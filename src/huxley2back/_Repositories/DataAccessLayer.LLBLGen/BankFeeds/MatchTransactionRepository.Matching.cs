@@ -97,9 +97,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
         {
             return new MatchTransactionRow
             {
-                BankFeedTransactionId = transaction.RecordId,
                 Date = transaction.Date,
-                Amount = transaction.Amount,
                 BankTransactionDescription = transaction.Description,
                 JournalLineId = line.JournalLineId,
                 JournalLineAmount = line.Amount,
