@@ -153,6 +153,7 @@ namespace VALNEVIK.Huxley.Tests
             var inactive = Rule("R3", BankFeedRuleType.IncomeType, false, true, null, null, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
             var elsewhere = Rule("R4", BankFeedRuleType.IncomeType, true, false, Other, null, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
             Rule("R5", BankFeedRuleType.IncomeType, true, true, null, Acc, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
+            Rule("R6", (BankFeedRuleType)2, true, true, null, Other, (text, BankFeedRuleCriteriaMatch.Contains, "X"));
             var context = db.Context();
 
             Assert.Equal(new[] { income.Id, expense.Id }, repo.GetMatchingRules(context, Acc).Select(r => r.Id));

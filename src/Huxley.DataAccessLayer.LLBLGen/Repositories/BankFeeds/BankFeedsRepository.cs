@@ -71,7 +71,8 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
             {
-                int blockSize = adapter.ParameterBlockSize;
+                // Each line takes two parameters.
+                int blockSize = adapter.ParameterBlockSize / 2;
                 foreach (IEnumerable<IBankFeedJournalLine> currentBlock in bankFeedJournalLines.Split(blockSize))
                 {
                     var bucket = new RelationPredicateBucket();
@@ -381,7 +382,8 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
             {
-                int blockSize = adapter.ParameterBlockSize;
+                // Each pair takes two parameters.
+                int blockSize = adapter.ParameterBlockSize / 2;
                 foreach (Tuple<int, int>[] currentBlock in bankFeedTransactionIdAndBusinessEventIds.Split(blockSize))
                 {
                     var factory = new QueryFactory();

@@ -115,7 +115,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 .Where(BankFeedRuleFields.IsActive == true)
                 .AndWhere((BankFeedRuleFields.ApplyToAllAccounts == true).Or(BankFeedRuleAccountFields.AccountId == accountId))
                 .AndWhere(BankFeedRuleFields.RuleType.In(BankFeedRuleType.IncomeType, BankFeedRuleType.ExpenseType)
-                          .And(BankFeedRuleAllocationFields.AccountId == DBNull.Value).Or(BankFeedRuleAllocationFields.AccountId != accountId))
+                          .And((BankFeedRuleAllocationFields.AccountId == DBNull.Value).Or(BankFeedRuleAllocationFields.AccountId != accountId)))
                 .OrderBy(BankFeedRuleFields.Priority.Ascending());
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
@@ -134,7 +134,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                     .InnerJoin(BankFeedRuleEntity.Relations.BankFeedRuleConditionEntityUsingBankFeedRuleId))
                 .Where(BankFeedRuleFields.IsActive == true)
                 .AndWhere(BankFeedRuleFields.RuleType.In(BankFeedRuleType.IncomeType, BankFeedRuleType.ExpenseType)
-                          .And(BankFeedRuleAllocationFields.AccountId == DBNull.Value).Or(BankFeedRuleAllocationFields.AccountId != accountId))
+                          .And((BankFeedRuleAllocationFields.AccountId == DBNull.Value).Or(BankFeedRuleAllocationFields.AccountId != accountId)))
                 .OrderBy(BankFeedRuleFields.Priority.Ascending());
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
