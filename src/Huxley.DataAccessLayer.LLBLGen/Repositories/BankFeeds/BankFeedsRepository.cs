@@ -717,7 +717,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 .Select(g => g.First())
                 .ToList();
 
-            int[] businessEventIds = distinctDismissals
+            int[] bankFeedTransactionIds = distinctDismissals
                 .Select(d => d.BankFeedTransactionId)
                 .Distinct()
                 .ToArray();
@@ -728,7 +728,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
                 var existingCollection = new EntityCollection<BankFeedRecordSuggestionDismissalEntity>();
                 var filter = new RelationPredicateBucket();
                 filter.PredicateExpression.Add(
-                    BankFeedRecordSuggestionDismissalFields.BankFeedTransactionId == businessEventIds);
+                    BankFeedRecordSuggestionDismissalFields.BankFeedTransactionId == bankFeedTransactionIds);
                 adapter.FetchEntityCollection(existingCollection, filter);
 
                 foreach (BankFeedRecordSuggestionDismissalEntity existingDismissal in existingCollection)

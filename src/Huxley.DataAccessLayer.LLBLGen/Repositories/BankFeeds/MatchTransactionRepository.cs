@@ -45,13 +45,13 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
 
             if (index == -1 && !string.IsNullOrEmpty(journalTransactionDescription))
             {
-                var primarySet = journalTransactionDescription.IndexOf(PrimarySettlementMemoPrefix);
-                var secondSet = journalTransactionDescription.IndexOf(SecondSettlementMemoPrefix);
+                var primaryPrefixIndex = journalTransactionDescription.IndexOf(PrimarySettlementMemoPrefix);
+                var secondPrefixIndex = journalTransactionDescription.IndexOf(SecondSettlementMemoPrefix);
 
-                var finalResult = primarySet > -1 ? primarySet : secondSet;
-                if (finalResult > -1)
+                var prefixIndex = primaryPrefixIndex > -1 ? primaryPrefixIndex : secondPrefixIndex;
+                if (prefixIndex > -1)
                 {
-                    settlementId = journalTransactionDescription.Substring(finalResult)
+                    settlementId = journalTransactionDescription.Substring(prefixIndex)
                         .Replace(PrimarySettlementMemoPrefix, string.Empty).Replace(SecondSettlementMemoPrefix, string.Empty)
                         .TrimStart();
                 }
@@ -145,25 +145,25 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
 
         public IEnumerable<BankFeedRuleEntity> GetAllMatchRules(IAdapterContext context, int[] ruleIds)
         {
-            var dList = new List<BankFeedRuleEntity>();
+            var rules = new List<BankFeedRuleEntity>();
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
             {
                 var partitionSize = adapter.ParameterBlockSize;
-                foreach (var rIds in ruleIds.Split(partitionSize))
+                foreach (var idBlock in ruleIds.Split(partitionSize))
                 {
                     var entityQuery = new QueryFactory().BankFeedRule
                         .WithPath(
                              BankFeedRuleEntity.PrefetchPathBankFeedRuleAllocations.WithOrdering(BankFeedRuleAllocationFields.LineNumber.Ascending())
                                  .WithSubPath(BankFeedRuleAllocationEntity.PrefetchPathAccount))
                         .From(QueryTarget.LeftJoin(BankFeedRuleEntity.Relations.BankFeedRuleAccountEntityUsingBankFeedRuleId))
-                        .Where(BankFeedRuleFields.RecordId == rIds)
+                        .Where(BankFeedRuleFields.RecordId == idBlock)
                         .OrderBy(BankFeedRuleFields.Priority.Ascending());
-                    dList.AddRange(adapter.FetchQueryEntity(entityQuery));
+                    rules.AddRange(adapter.FetchQueryEntity(entityQuery));
                 }
             }
 
-            return dList;
+            return rules;
         }
 
         public IEnumerable<CardEntity> GetContacts(IAdapterContext context)
