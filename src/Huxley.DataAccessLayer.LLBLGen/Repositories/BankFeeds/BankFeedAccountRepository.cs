@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALNEVIK.Huxley.API.BankFeeds;
-using VALNEVIK.Huxley.API.Core;
 using VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.Utilities;
 using VALNEVIK.Huxley.Domain.LLBLGen.API;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
@@ -30,7 +29,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
         {
             foreach (var item in items)
             {
-                context.UnitOfWork.AddForSave((IBusinessObject)item);
+                context.UnitOfWork.AddForSave(item);
             }
         }
 
@@ -105,7 +104,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
         /// <inheritdoc /> 
         public void AddBankFeedAccount(IAdapterContext adapterContext, ISAPIBankFeedAccount bankFeedAccount)
         {
-            adapterContext.UnitOfWork.AddForSave((IBusinessObject)bankFeedAccount);
+            adapterContext.UnitOfWork.AddForSave(bankFeedAccount);
         }
 
         /// <inheritdoc />  

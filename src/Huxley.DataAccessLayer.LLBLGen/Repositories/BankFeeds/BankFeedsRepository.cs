@@ -93,7 +93,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.BankFeeds
         public IEnumerable<ISAPIBankFeedTransaction> GetUnmatchedBankFeedTransactions(IAdapterContext context)
         {
             var query = new QueryFactory().BankFeedTransaction.Where(
-                BankFeedTransactionFields.Status == 0);
+                BankFeedTransactionFields.Status == (int)FeedTransactionStatus.Unmatched);
 
             using (var adapter = new HuxleyAdapter(context.DbConnection))
             {

@@ -74,9 +74,7 @@ namespace VALNEVIK.Huxley.DataAccessLayer.LLBLGen.Repositories.Factory
             {
                 if (factory != null)
                 {
-                    var service = (T)factory();
-
-                    return service;
+                    return (T)factory();
                 }
             }
 
